@@ -1,0 +1,15 @@
+namespace DS_UnitValidator.My
+{
+    internal static class MyProject
+    {
+        private static readonly MyComputer computer = new MyComputer();
+
+        public static MyComputer Computer
+        {
+            get
+            {
+                return computer;
+            }
+        }
+    }
+}
