@@ -24,8 +24,8 @@ namespace DS_UnitValidator
             pp = Console.ReadLine();
             while (pp != "quit")
             {
-                System.IO.DirectoryInfo wp1 = new System.IO.DirectoryInfo("data\\world\\maps\\campaign\\" + pp + "\\");
-                System.IO.FileInfo descr_strattxt = new System.IO.FileInfo("data\\world\\maps\\campaign\\" + pp + "\\descr_strat.txt");
+                System.IO.DirectoryInfo wp1 = new System.IO.DirectoryInfo("data/world/maps/campaign/" + pp + "/");
+                System.IO.FileInfo descr_strattxt = new System.IO.FileInfo("data/world/maps/campaign/" + pp + "/descr_strat.txt");
                 string currentPath = wp1.FullName;
                 if (wp1.Exists)
                 {
@@ -51,7 +51,7 @@ namespace DS_UnitValidator
 
             try
             {
-                using (System.IO.StreamReader activity_stream = new System.IO.StreamReader("data\\world\\maps\\campaign\\" + pp + "\\descr_strat.txt"))
+                using (System.IO.StreamReader activity_stream = new System.IO.StreamReader("data/world/maps/campaign/" + pp + "/descr_strat.txt"))
                 {
                     string line_double;
                     string s;
@@ -125,7 +125,7 @@ namespace DS_UnitValidator
                         // The faction list is reopened for every faction, and the reader is never
                         // closed here, so each faction leaves one open handle until the process
                         // exits.
-                        faction_stream = new System.IO.StreamReader("data\\descr_sm_factions.txt");
+                        faction_stream = new System.IO.StreamReader("data/descr_sm_factions.txt");
                         
                         while (true)
                         {
@@ -204,7 +204,7 @@ namespace DS_UnitValidator
 
                                 bool is_mercenary = false;
                                 // A "Do Forever" Loop
-                                System.IO.StreamReader current_units = new System.IO.StreamReader("data\\export_descr_unit.txt");
+                                System.IO.StreamReader current_units = new System.IO.StreamReader("data/export_descr_unit.txt");
                                 while (true)
                                 {
                                     line_double = current_units.ReadLine();
