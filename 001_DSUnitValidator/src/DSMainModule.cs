@@ -122,9 +122,8 @@ namespace DS_UnitValidator
                         // semicolons and commas; a "faction" line with no name throws here and
                         // ends the scan through the catch below.
                         faction = trimmed_string2[1];
-                        // The faction list is reopened for every faction, and the reader is never
-                        // closed here, so each faction leaves one open handle until the process
-                        // exits.
+                        // The faction list is reopened for every faction, and closed once the
+                        // faction's entry has been read.
                         faction_stream = new System.IO.StreamReader("data/descr_sm_factions.txt");
                         
                         while (true)
@@ -132,10 +131,9 @@ namespace DS_UnitValidator
                             line_double = faction_stream.ReadLine();
                             if (line_double == null)
                                 goto LineEnd;
-                            // This is a substring match, so a faction whose name is contained in
-                            // another name can stop on the wrong entry. If no entry matches, the
-                            // whole scan ends, not just this faction.
-                            if (line_double.Contains("faction") & line_double.Contains(faction))
+                            // The faction must be a whole name on the line. If no entry matches,
+                            // the whole scan ends, not just this faction.
+                            if (line_double.Contains("faction") & Array.IndexOf(line_double.Split(ss, StringSplitOptions.RemoveEmptyEntries), faction) >= 0)
                                 break;
                         }
 
@@ -147,6 +145,7 @@ namespace DS_UnitValidator
                             if (line_double == null || line_double.StartsWith(";") == false)
                                 break;
                         }
+                        faction_stream.Close();
                         if (line_double != null && line_double.StartsWith("culture"))
                         {
                             // no need to enter here
@@ -189,13 +188,13 @@ namespace DS_UnitValidator
                             if ((line_double.Contains("unit") & !line_double.StartsWith(";")))
                             {
                                 ss = new[] { '\t', ';' };
-                                // Only tabs and semicolons split here, so a unit name with spaces
-                                // stays whole. This relies on the unit keyword and the name being
-                                // tab-separated, and a line with no tab throws on the next line.
-                                trimmed_string = line_double.Split(ss, StringSplitOptions.RemoveEmptyEntries);
+                                // Only tabs and semicolons split here, once a space after the unit
+                                // keyword is made a tab, so a unit name with spaces stays whole up
+                                // to the next tab.
+                                trimmed_string = line_double.Replace("unit ", "unit\t").Split(ss, StringSplitOptions.RemoveEmptyEntries);
                                 // Every scanned unit name is logged to the scan log only, before
                                 // it is checked.
-                                s = trimmed_string[1];
+                                s = trimmed_string[1].Trim();
 
                                 var ccu = fi.AppendText();
                                 ccu.WriteLine(s);
@@ -204,7 +203,7 @@ namespace DS_UnitValidator
 
                                 bool is_mercenary = false;
                                 // A "Do Forever" Loop
-                                System.IO.StreamReader current_units = new System.IO.StreamReader("data/export_descr_unit.txt");
+                                using System.IO.StreamReader current_units = new System.IO.StreamReader("data/export_descr_unit.txt");
                                 while (true)
                                 {
                                     line_double = current_units.ReadLine();
@@ -226,10 +225,9 @@ namespace DS_UnitValidator
                                         // scan goes on with the next start-file line.
                                         goto LineEnd2;
                                     }
-                                    // A unit entry must match both the name preceded by two spaces
-                                    // and the word "type". A name that is a prefix of another
-                                    // unit's name can match that other entry first.
-                                    if ((line_double.Contains("  " + s) & line_double.Contains("type")))
+                                    // A unit entry's "type" line must end with the name preceded by
+                                    // two spaces, a comment and trailing blanks aside.
+                                    if ((line_double.Split(';')[0].TrimEnd().EndsWith("  " + s) & line_double.Contains("type")))
                                         break;
                                 }
 
@@ -237,9 +235,10 @@ namespace DS_UnitValidator
                                 while (true)
                                 {
                                     line_double = current_units.ReadLine();
-                                    // There is no null check, so an entry with no "attributes"
-                                    // line before the end of the file throws and ends the whole
-                                    // scan.
+                                    // An entry with no "attributes" line before the end of the
+                                    // file is left unchecked, like one with no "ownership" line.
+                                    if (line_double == null)
+                                        goto LineEnd2;
                                     if (line_double.StartsWith("attributes"))
                                         break;
                                 }
@@ -254,17 +253,17 @@ namespace DS_UnitValidator
                                 while (true)
                                 {
                                     line_double = current_units.ReadLine();
-                                    // Running out of lines before "ownership" ends all scanning,
-                                    // not just this unit.
+                                    // Running out of lines before "ownership" skips only this
+                                    // unit's check.
                                     if (line_double == null)
-                                        goto LineEnd;
+                                        goto LineEnd2;
                                     if (line_double.Contains("ownership"))
                                         break;
                                 }
-                                // Ownership is a substring test, so a faction or culture name
-                                // contained in another owner's name also passes. Mercenary units
-                                // pass regardless of ownership.
-                                if (!(line_double.Contains(faction) | line_double.Contains(culture) | is_mercenary == true))
+                                // The faction or its culture must be a whole name on the ownership
+                                // line. Mercenary units pass regardless of ownership.
+                                trimmed_string = line_double.Split(new[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                if (!(Array.IndexOf(trimmed_string, faction) >= 0 | Array.IndexOf(trimmed_string, culture) >= 0 | is_mercenary == true))
                                 {
                                     var yyu3 = fi1.AppendText();
                                     yyu3.WriteLine(">>ERROR! line: " + Conversions.ToString(LineCounter) + ", unit: " + '"' + s + '"' + " does not belong to faction: " + faction);
@@ -281,8 +280,8 @@ namespace DS_UnitValidator
                             }
                         }
                     }
-                // Every normal exit lands here: the end of the start file, a faction missing from
-                // the faction list, or a unit list ending before "ownership".
+                // Every normal exit lands here: the end of the start file, or a faction missing
+                // from the faction list.
                 LineEnd:
                     ;
                 }

@@ -80,14 +80,13 @@ namespace EDB_UnitValidator
                         unit = props[1];
 
                         // The line after the faction header is expected to name its culture, with
-                        // comment lines skipped. At end of file tmp becomes null and StartsWith
-                        // throws before the null test below, so that test is never reached as
-                        // null.
+                        // comment lines skipped. At end of file tmp becomes null, and the faction
+                        // pass ends.
                         do
                         {
                             tmp = faction.ReadLine();
-                        } while (tmp.StartsWith(";"));
-                        if (tmp == null || tmp.StartsWith("culture"))
+                        } while (tmp != null && tmp.StartsWith(";"));
+                        if (tmp != null && tmp.StartsWith("culture"))
                         {
                             // Everything is okay, this file is defined correctly. We can continue safely.
                         }
@@ -116,7 +115,7 @@ namespace EDB_UnitValidator
                         Console.WriteLine("Scanning: " + unit + "..." + currentCulture + "...");
                         if (tmp != null)
                         {
-                            StreamReader buildings = new StreamReader("data/export_descr_buildings.txt");
+                            using StreamReader buildings = new StreamReader("data/export_descr_buildings.txt");
                             long cnt = 0L;
                             while (true)
                             {
@@ -158,8 +157,8 @@ namespace EDB_UnitValidator
                                     if (tmp == null) { break; }
                                     // The unit file is reopened from the start for every recruit
                                     // line, so each lookup is a full linear scan. This reader is
-                                    // not closed.
-                                    StreamReader EDU = new StreamReader("data/export_descr_unit.txt");
+                                    // closed when the line's checks end.
+                                    using StreamReader EDU = new StreamReader("data/export_descr_unit.txt");
                                     bool declared = true;
                                     do
                                     {
@@ -178,20 +177,20 @@ namespace EDB_UnitValidator
                                             declared = false;
                                             break;
                                         }
-                                    } while (!(tmp.Contains("type") && tmp.Contains("  " + buildfac)));
+                                    } while (!(tmp.Contains("type") && tmp.Split(';')[0].TrimEnd().EndsWith("  " + buildfac)));
                                     // When the unit is missing, the loop moves on to the next
                                     // buildings line; the ownership checks below assume the reader
                                     // is positioned inside the found entry.
                                     if (!declared) { continue; }
                                     bool ismerc = false;
                                     // The attributes and ownership lines are read after the type
-                                    // line, with no null check. If either is absent before end of
-                                    // file, StartsWith or Contains on null throws, and the outer
-                                    // catch ends the whole run.
+                                    // line. If either is absent before end of file, the unit is
+                                    // left unchecked and the loop moves on to the next line.
                                     do
                                     {
                                         tmp = EDU.ReadLine();
-                                    } while (!tmp.StartsWith("attributes"));
+                                    } while (tmp != null && !tmp.StartsWith("attributes"));
+                                    if (tmp == null) { continue; }
                                     if (tmp.Contains("mercenary_unit"))
                                     {
                                         ismerc = true;
@@ -199,11 +198,13 @@ namespace EDB_UnitValidator
                                     do
                                     {
                                         tmp = EDU.ReadLine();
-                                    } while (!tmp.Contains("ownership"));
+                                    } while (tmp != null && !tmp.Contains("ownership"));
+                                    if (tmp == null) { continue; }
                                     string faction_line = tmp;
-                                    // Ownership passes if the faction or the culture name appears
-                                    // anywhere in the line, again by substring.
-                                    if (faction_line.Contains(unit) || faction_line.Contains(currentCulture))
+                                    // Ownership passes if the faction or the culture is a whole
+                                    // name on the line.
+                                    props = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                    if (props.Contains(unit) || props.Contains(currentCulture))
                                     {
                                         StreamWriter strWrt = file.AppendText();
                                         strWrt.WriteLine(Convert.ToString(cnt) + " " + unit + " \"" + buildfac + "\" OK");
@@ -235,8 +236,8 @@ namespace EDB_UnitValidator
                                     }
                                 }
                             }
-                            // After the buildings file is exhausted, the outer loop reads the next
-                            // faction. The buildings reader opened above is never closed.
+                            // After the buildings file is exhausted, the buildings reader opened
+                            // above is closed and the outer loop reads the next faction.
                             continue;
                         }
                         // This is unreachable, because tmp was already checked for null before the
@@ -260,11 +261,11 @@ namespace EDB_UnitValidator
                     Console.WriteLine("");
                     Console.WriteLine("------------------------------------------");
                     Console.WriteLine("Opening Stream... descr_rebel_factions.txt");
-                    StreamReader rebel_faction = new StreamReader("data/descr_rebel_factions.txt");
+                    using StreamReader rebel_faction = new StreamReader("data/descr_rebel_factions.txt");
                     long cnt2 = 0L;
                     string tmp2;
-                    // Rebel lines are split on tabs only, so a unit line that separates the name
-                    // with spaces does not give the name at index 1.
+                    // Rebel lines are split on tabs only, once a space after the unit keyword is
+                    // made a tab, so a unit name with spaces stays whole up to the next tab.
                     char[] separator2 = new char[] { '\t' };
                     string[] props2;
                     Console.Write("Scanning: " + unit + "..." + currentCulture + "...");
@@ -284,11 +285,11 @@ namespace EDB_UnitValidator
                         // of the tab split must be the unit name.
                         if (tmp2.StartsWith("unit"))
                         {
-                            props2 = tmp2.Split(separator2, StringSplitOptions.RemoveEmptyEntries);
-                            buildfac = props2[1];
+                            props2 = tmp2.Replace("unit ", "unit\t").Split(separator2, StringSplitOptions.RemoveEmptyEntries);
+                            buildfac = props2[1].Trim();
                             // As in the buildings pass, the unit file is reopened for each rebel
-                            // unit and not closed.
-                            StreamReader EDU = new StreamReader("data/export_descr_unit.txt");
+                            // unit and closed after it.
+                            using StreamReader EDU = new StreamReader("data/export_descr_unit.txt");
                             bool declared = true;
                             do
                             {
@@ -310,7 +311,7 @@ namespace EDB_UnitValidator
                                     declared = false;
                                     break;
                                 }
-                            } while (!(tmp2.Contains("type") && tmp2.Contains("  " + buildfac)));
+                            } while (!(tmp2.Contains("type") && tmp2.Split(';')[0].TrimEnd().EndsWith("  " + buildfac)));
                             // A missing unit skips to the next rebel line; cnt2 has already been
                             // advanced, so line numbers stay in step.
                             if (!declared) { continue; }
@@ -318,7 +319,8 @@ namespace EDB_UnitValidator
                             do
                             {
                                 tmp2 = EDU.ReadLine();
-                            } while (!tmp2.StartsWith("attributes"));
+                            } while (tmp2 != null && !tmp2.StartsWith("attributes"));
+                            if (tmp2 == null) { continue; }
                             if (tmp2.Contains("mercenary_unit"))
                             {
                                 ismerc = true;
@@ -326,9 +328,11 @@ namespace EDB_UnitValidator
                             do
                             {
                                 tmp2 = EDU.ReadLine();
-                            } while (!tmp2.StartsWith("ownership"));
+                            } while (tmp2 != null && !tmp2.StartsWith("ownership"));
+                            if (tmp2 == null) { continue; }
                             string faction_line = tmp2;
-                            if (faction_line.Contains(unit) || faction_line.Contains(currentCulture))
+                            props2 = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                            if (props2.Contains(unit) || props2.Contains(currentCulture))
                             {
                                 StreamWriter strWrt = file.AppendText();
                                 strWrt.WriteLine(Convert.ToString(cnt2) + " " + unit + " \"" + buildfac + "\" OK");
