@@ -15,18 +15,15 @@ namespace DS_UnitValidator
             Console.ForegroundColor = ConsoleColor.Red;
             Console.WriteLine("Validator © by SolsaNor");
             Console.ResetColor();
-            ConsoleKeyInfo keyPressed;
             string prompt = "Working directory: data\\world\\maps\\campaign\\";
 
             Console.Write(prompt);
             System.IO.FileInfo file1;
-            string campaign = "none";
-            campaign = Console.ReadLine();
+            string campaign = Console.ReadLine();
             while (campaign != "quit")
             {
                 System.IO.DirectoryInfo campaign_folder = new System.IO.DirectoryInfo("data/world/maps/campaign/" + campaign + "/");
                 System.IO.FileInfo descr_strattxt = new System.IO.FileInfo("data/world/maps/campaign/" + campaign + "/descr_strat.txt");
-                string currentPath = campaign_folder.FullName;
                 if (campaign_folder.Exists)
                 {
                     if (descr_strattxt.Exists)
@@ -263,7 +260,7 @@ namespace DS_UnitValidator
                                 // The faction or its culture must be a whole name on the ownership
                                 // line. Mercenary units pass regardless of ownership.
                                 tokens = line.Split(new[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                                if (!(Array.IndexOf(tokens, faction) >= 0 | Array.IndexOf(tokens, culture) >= 0 | is_mercenary == true))
+                                if (!(Array.IndexOf(tokens, faction) >= 0 | Array.IndexOf(tokens, culture) >= 0 | is_mercenary))
                                 {
                                     var sw1 = fi1.AppendText();
                                     sw1.WriteLine(">>ERROR! line: " + Conversions.ToString(LineCounter) + ", unit: " + '"' + unit + '"' + " does not belong to faction: " + faction);
@@ -291,16 +288,15 @@ namespace DS_UnitValidator
                 // Any exception, such as a missing data file or a short line, stops all remaining
                 // checks. Only its message is shown, and the logs keep what was written so far.
                 ProjectData.SetProjectError(ex);
-                var ex1 = ex;
                 Console.WriteLine(" ");
-                Console.WriteLine("Exception: " + ex1.Message);
+                Console.WriteLine("Exception: " + ex.Message);
                 ProjectData.ClearProjectError();
             }
 
             Console.WriteLine("");
             Console.WriteLine("Task completed! Check ErrorLogDS.txt for all Errors.");
             Console.WriteLine("Press any key to continue . . .");
-            keyPressed = Console.ReadKey(true);
+            Console.ReadKey(true);
         }
     }
 }
