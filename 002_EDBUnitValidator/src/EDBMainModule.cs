@@ -28,7 +28,7 @@ namespace EDB_UnitValidator
             {
                 using (StreamReader faction = new StreamReader("data/descr_sm_factions.txt"))
                 {
-                    string unit = "none", buildfac = "none", currentCulture = "none";
+                    string currentFaction = "none", unitName = "none", currentCulture = "none";
                     // Both logs are deleted first so each run starts fresh; the Exists checks
                     // below are then always false, and each log gets a header with the run time.
                     if (My.MyProject.Computer.FileSystem.FileExists("ErrorLogEDB.txt")) { My.MyProject.Computer.FileSystem.DeleteFile("ErrorLogEDB.txt"); }
@@ -59,7 +59,7 @@ namespace EDB_UnitValidator
                     }
                     while (true)
                     {
-                        string[] ch2 = new string[] { "\"" };
+                        string[] quote = new string[] { "\"" };
                         string[] props;
 
                         String tmp;     // Holds the line currently read.
@@ -77,7 +77,7 @@ namespace EDB_UnitValidator
                         // Index 1 is the faction name after splitting on space, tab and semicolon.
                         // A header line with no name throws IndexOutOfRange, which is caught by
                         // the outer handler.
-                        unit = props[1];
+                        currentFaction = props[1];
 
                         // The line after the faction header is expected to name its culture, with
                         // comment lines skipped. At end of file tmp becomes null, and the faction
@@ -93,14 +93,14 @@ namespace EDB_UnitValidator
                         else if (tmp != null && !tmp.StartsWith("culture"))
                         {
                             StreamWriter strWrt = file.AppendText();
-                            strWrt.WriteLine(">>STOP! Faction: " + unit + " expected 'culture', found: " + tmp);
+                            strWrt.WriteLine(">>STOP! Faction: " + currentFaction + " expected 'culture', found: " + tmp);
                             strWrt.Flush();
                             strWrt.Close();
                             StreamWriter strWrt2 = file2.AppendText();
-                            strWrt2.WriteLine(">>STOP! Faction: " + unit + " expected 'culture', found: " + tmp);
+                            strWrt2.WriteLine(">>STOP! Faction: " + currentFaction + " expected 'culture', found: " + tmp);
                             strWrt2.Flush();
                             strWrt2.Close();
-                            Console.WriteLine(">>STOP! Faction: " + unit + " expected 'culture', found: " + tmp);
+                            Console.WriteLine(">>STOP! Faction: " + currentFaction + " expected 'culture', found: " + tmp);
                             // A faction without a culture line stops the faction pass entirely;
                             // the run goes on to the rebel pass.
                             break;
@@ -112,7 +112,7 @@ namespace EDB_UnitValidator
 
                         props = tmp.Split(separator, StringSplitOptions.RemoveEmptyEntries);
                         currentCulture = props[1];
-                        Console.WriteLine("Scanning: " + unit + "..." + currentCulture + "...");
+                        Console.WriteLine("Scanning: " + currentFaction + "..." + currentCulture + "...");
                         if (tmp != null)
                         {
                             using StreamReader buildings = new StreamReader("data/export_descr_buildings.txt");
@@ -130,29 +130,29 @@ namespace EDB_UnitValidator
                                 // by a comma. Matching is plain substring, so a name that is the
                                 // tail of a longer name also matches; a name followed by a space
                                 // or bracket instead of a comma is not matched.
-                                if (tmp.Contains("recruit ") && tmp.Contains("requires ") && tmp.Contains("factions") && tmp.Contains(unit + ",") || tmp.Contains("recruit ") && tmp.Contains("requires ") && tmp.Contains("factions") && tmp.Contains(currentCulture + ","))
+                                if (tmp.Contains("recruit ") && tmp.Contains("requires ") && tmp.Contains("factions") && tmp.Contains(currentFaction + ",") || tmp.Contains("recruit ") && tmp.Contains("requires ") && tmp.Contains("factions") && tmp.Contains(currentCulture + ","))
                                 {
                                     // The unit name is taken as the first quoted token: splitting
                                     // on the double quote with empty entries removed puts the text
                                     // before the first quote at index 0 and the quoted name at
                                     // index 1. A line with nothing before the quote would shift
                                     // this by one.
-                                    props = tmp.Split(ch2, StringSplitOptions.RemoveEmptyEntries);
-                                    buildfac = props[1];
+                                    props = tmp.Split(quote, StringSplitOptions.RemoveEmptyEntries);
+                                    unitName = props[1];
                                     // Listing both the faction and its own culture on one recruit
                                     // line is reported as an error, but the unit is still checked
                                     // below.
-                                    if (tmp.Contains(unit + ",") && tmp.Contains(currentCulture + ","))
+                                    if (tmp.Contains(currentFaction + ",") && tmp.Contains(currentCulture + ","))
                                     {
                                         StreamWriter strWrt = file.AppendText();
-                                        strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + unit + "' and its culture: '" + currentCulture + "' can't exist together");
+                                        strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + currentFaction + "' and its culture: '" + currentCulture + "' can't exist together");
                                         strWrt.Flush();
                                         strWrt.Close();
                                         StreamWriter strWrt2 = file2.AppendText();
-                                        strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + unit + "' and its culture: '" + currentCulture + "' can't exist together");
+                                        strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + currentFaction + "' and its culture: '" + currentCulture + "' can't exist together");
                                         strWrt2.Flush();
                                         strWrt2.Close();
-                                        Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + unit + "' and its culture: '" + currentCulture + "' can't exist together");
+                                        Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", faction: '" + currentFaction + "' and its culture: '" + currentCulture + "' can't exist together");
                                     }
                                     if (tmp == null) { break; }
                                     // The unit file is reopened from the start for every recruit
@@ -166,18 +166,18 @@ namespace EDB_UnitValidator
                                         if (tmp == null)
                                         {
                                             StreamWriter strWrt = file.AppendText();
-                                            strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                            strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
                                             strWrt.Flush();
                                             strWrt.Close();
                                             StreamWriter strWrt2 = file2.AppendText();
-                                            strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                            strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
                                             strWrt2.Flush();
                                             strWrt2.Close();
-                                            Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                            Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
                                             declared = false;
                                             break;
                                         }
-                                    } while (!(tmp.Contains("type") && tmp.Split(';')[0].TrimEnd().EndsWith("  " + buildfac)));
+                                    } while (!(tmp.Contains("type") && tmp.Split(';')[0].TrimEnd().EndsWith("  " + unitName)));
                                     // When the unit is missing, the loop moves on to the next
                                     // buildings line; the ownership checks below assume the reader
                                     // is positioned inside the found entry.
@@ -204,35 +204,35 @@ namespace EDB_UnitValidator
                                     // Ownership passes if the faction or the culture is a whole
                                     // name on the line.
                                     props = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                                    if (props.Contains(unit) || props.Contains(currentCulture))
+                                    if (props.Contains(currentFaction) || props.Contains(currentCulture))
                                     {
                                         StreamWriter strWrt = file.AppendText();
-                                        strWrt.WriteLine(Convert.ToString(cnt) + " " + unit + " \"" + buildfac + "\" OK");
+                                        strWrt.WriteLine(Convert.ToString(cnt) + " " + currentFaction + " \"" + unitName + "\" OK");
                                         strWrt.Flush();
                                         strWrt.Close();
                                     }
                                     else if (ismerc)
                                     {
                                         StreamWriter strWrt = file.AppendText();
-                                        strWrt.WriteLine(">>WARNING! line: " + Convert.ToString(cnt) + ", merc: \"" + buildfac + "\" does not have ownership for " + unit);
+                                        strWrt.WriteLine(">>WARNING! line: " + Convert.ToString(cnt) + ", merc: \"" + unitName + "\" does not have ownership for " + currentFaction);
                                         strWrt.Flush();
                                         strWrt.Close();
                                         StreamWriter strWrt2 = file2.AppendText();
-                                        strWrt2.WriteLine(">>WARNING! line: " + Convert.ToString(cnt) + ", merc: \"" + buildfac + "\" does not have ownership for " + unit);
+                                        strWrt2.WriteLine(">>WARNING! line: " + Convert.ToString(cnt) + ", merc: \"" + unitName + "\" does not have ownership for " + currentFaction);
                                         strWrt2.Flush();
                                         strWrt2.Close();
                                     }
                                     else
                                     {
                                         StreamWriter strWrt = file.AppendText();
-                                        strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                        strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                         strWrt.Flush();
                                         strWrt.Close();
                                         StreamWriter strWrt2 = file2.AppendText();
-                                        strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                        strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                         strWrt2.Flush();
                                         strWrt2.Close();
-                                        Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                        Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                     }
                                 }
                             }
@@ -244,8 +244,8 @@ namespace EDB_UnitValidator
                         // culture was split.
                         break;
                     }
-                    // From here on, unit and currentCulture keep the last faction read, so rebel
-                    // units are checked against that faction only.
+                    // From here on, currentFaction and currentCulture keep the last faction read,
+                    // so rebel units are checked against that faction only.
                     StreamWriter strWrtZ = file.AppendText();
                     strWrtZ.WriteLine("");
                     strWrtZ.WriteLine("------------------------------------------");
@@ -268,7 +268,7 @@ namespace EDB_UnitValidator
                     // made a tab, so a unit name with spaces stays whole up to the next tab.
                     char[] separator2 = new char[] { '\t' };
                     string[] props2;
-                    Console.Write("Scanning: " + unit + "..." + currentCulture + "...");
+                    Console.Write("Scanning: " + currentFaction + "..." + currentCulture + "...");
                     bool seenlog = false;
                     while (true)
                     {
@@ -286,7 +286,7 @@ namespace EDB_UnitValidator
                         if (tmp2.StartsWith("unit"))
                         {
                             props2 = tmp2.Replace("unit ", "unit\t").Split(separator2, StringSplitOptions.RemoveEmptyEntries);
-                            buildfac = props2[1].Trim();
+                            unitName = props2[1].Trim();
                             // As in the buildings pass, the unit file is reopened for each rebel
                             // unit and closed after it.
                             using StreamReader EDU = new StreamReader("data/export_descr_unit.txt");
@@ -297,21 +297,21 @@ namespace EDB_UnitValidator
                                 if (tmp2 == null)
                                 {
                                     StreamWriter strWrt = file.AppendText();
-                                    strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                    strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
                                     strWrt.Flush();
                                     strWrt.Close();
                                     StreamWriter strWrt2 = file2.AppendText();
-                                    strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                    strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
 
                                     strWrt2.Flush();
                                     strWrt2.Close();
                                     if (!(seenlog)) { Console.WriteLine(""); }
-                                    Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" is not declared in EDU!! ");
+                                    Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" is not declared in EDU!! ");
                                     seenlog = true;
                                     declared = false;
                                     break;
                                 }
-                            } while (!(tmp2.Contains("type") && tmp2.Split(';')[0].TrimEnd().EndsWith("  " + buildfac)));
+                            } while (!(tmp2.Contains("type") && tmp2.Split(';')[0].TrimEnd().EndsWith("  " + unitName)));
                             // A missing unit skips to the next rebel line; cnt2 has already been
                             // advanced, so line numbers stay in step.
                             if (!declared) { continue; }
@@ -332,36 +332,36 @@ namespace EDB_UnitValidator
                             if (tmp2 == null) { continue; }
                             string faction_line = tmp2;
                             props2 = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                            if (props2.Contains(unit) || props2.Contains(currentCulture))
+                            if (props2.Contains(currentFaction) || props2.Contains(currentCulture))
                             {
                                 StreamWriter strWrt = file.AppendText();
-                                strWrt.WriteLine(Convert.ToString(cnt2) + " " + unit + " \"" + buildfac + "\" OK");
+                                strWrt.WriteLine(Convert.ToString(cnt2) + " " + currentFaction + " \"" + unitName + "\" OK");
                                 strWrt.Flush();
                                 strWrt.Close();
                             }
                             else if (ismerc)
                             {
                                 StreamWriter strWrt = file.AppendText();
-                                strWrt.WriteLine(">>WARNING! line: " + Convert.ToString(cnt2) + ", merc: \"" + buildfac + "\" does not have ownership for " + unit);
+                                strWrt.WriteLine(">>WARNING! line: " + Convert.ToString(cnt2) + ", merc: \"" + unitName + "\" does not have ownership for " + currentFaction);
                                 strWrt.Flush();
                                 strWrt.Close();
                                 StreamWriter strWrt2 = file2.AppendText();
-                                strWrt2.WriteLine(">>WARNING! line: " + Convert.ToString(cnt2) + ", merc: \"" + buildfac + "\" does not have ownership for " + unit);
+                                strWrt2.WriteLine(">>WARNING! line: " + Convert.ToString(cnt2) + ", merc: \"" + unitName + "\" does not have ownership for " + currentFaction);
                                 strWrt2.Flush();
                                 strWrt2.Close();
                             }
                             else
                             {
                                 StreamWriter strWrt = file.AppendText();
-                                strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                strWrt.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                 strWrt.Flush();
                                 strWrt.Close();
                                 StreamWriter strWrt2 = file2.AppendText();
-                                strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                strWrt2.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                 strWrt2.Flush();
                                 strWrt2.Close();
                                 if (!(seenlog)) { Console.WriteLine(""); }
-                                Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + buildfac + "\" does not belong to faction: " + unit);
+                                Console.WriteLine(">>ERROR! line: " + Convert.ToString(cnt2) + ", unit: \"" + unitName + "\" does not belong to faction: " + currentFaction);
                                 seenlog = true;
                             }
                         }
