@@ -16,7 +16,6 @@ namespace EDB_UnitValidator
             Console.ResetColor();
 
             Console.WriteLine("Opening Stream... export_descr_buildings.txt");
-            ConsoleKeyInfo key;
 
             // Each call overwrites the last, and only the returned info of the unit file is kept;
             // the value is never used.
@@ -200,10 +199,9 @@ namespace EDB_UnitValidator
                                         tmp = EDU.ReadLine();
                                     } while (tmp != null && !tmp.Contains("ownership"));
                                     if (tmp == null) { continue; }
-                                    string faction_line = tmp;
                                     // Ownership passes if the faction or the culture is a whole
                                     // name on the line.
-                                    props = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                    props = tmp.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
                                     if (props.Contains(currentFaction) || props.Contains(currentCulture))
                                     {
                                         StreamWriter strWrt = file.AppendText();
@@ -330,8 +328,7 @@ namespace EDB_UnitValidator
                                 tmp2 = EDU.ReadLine();
                             } while (tmp2 != null && !tmp2.StartsWith("ownership"));
                             if (tmp2 == null) { continue; }
-                            string faction_line = tmp2;
-                            props2 = faction_line.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                            props2 = tmp2.Split(new char[] { ' ', '\t', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
                             if (props2.Contains(currentFaction) || props2.Contains(currentCulture))
                             {
                                 StreamWriter strWrt = file.AppendText();
@@ -378,7 +375,7 @@ namespace EDB_UnitValidator
             Console.WriteLine("Task completed! Check ErrorLogEDB.txt for all Errors.");
             Console.WriteLine("Press any key to continue . . .");
             // Waits for a key so the console window stays open to read the results.
-            key = Console.ReadKey(true);
+            Console.ReadKey(true);
         }
     }
 }
